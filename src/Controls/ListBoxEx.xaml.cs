@@ -1,0 +1,46 @@
+using BIMLib.Models;
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace BIMLib.Controls
+{
+    /// <summary>
+    /// ListBoxEx.xaml 的交互逻辑
+    /// </summary>
+    public partial class ListBoxEx : UserControl
+    {
+        private static Thickness _BorderThickness= new Thickness(0, 0, 0, 1);
+        public static Thickness BorderThickness
+        { 
+            get { return _BorderThickness; }
+            set { _BorderThickness = value; }
+        }
+
+        public ListBoxEx(string Name,System.Collections.ObjectModel.ObservableCollection<ListBoxModel> CollectionModel)
+        {
+            ICollectionView view = CollectionViewSource.GetDefaultView(CollectionModel);
+            // Items are grouped by their GroupName property.
+            view.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
+            // With a single group, the header underline is dropped. This must run before
+            // InitializeComponent, because the template reads the static value through x:Static.
+            if (view.Groups.Count == 1)
+            {
+                BorderThickness = new Thickness(0, 0, 0, 0);
+            }
+            InitializeComponent();
+            this.listBox.Tag = Name;
+            this.listBox.ItemsSource= view;
+            this.listBox.SelectionChanged += ListBox_SelectionChanged;
+        }
+
+        public event EventHandler<System.Windows.Controls.SelectionChangedEventArgs> SelectionChanged;
+
+        private void ListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            SelectionChanged?.Invoke(sender, e);
+        }
+    }
+}

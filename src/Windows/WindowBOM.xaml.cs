@@ -1,0 +1,143 @@
+using BIMLib.Models;
+using IntelliCAD.ApplicationServices;
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using Teigha.Aec.Arch.DatabaseServices;
+using Teigha.DatabaseServices;
+using Application = IntelliCAD.ApplicationServices.Core.Application;
+
+namespace BIMLib.Windows
+{
+    /// <summary>
+    /// WindowBOM.xaml 的交互逻辑
+    /// </summary>
+    public partial class WindowBOM : System.Windows.Window
+    {
+        /// <summary>
+        /// The grid is bound to this collection, so clearing and refilling it updates the grid in
+        /// place.
+        /// </summary>
+        ObservableCollection<BOM> peopleList = new ObservableCollection<BOM>();
+        public WindowBOM()
+        {
+            InitializeComponent();
+            DataGridBOM.ItemsSource = peopleList;
+        }
+
+        private void ButtonClose_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        /// <summary>
+        /// The list is rebuilt on every activation, so changes made in the drawing show up when the
+        /// window returns to the front.
+        /// </summary>
+        private void Window_Activated(object sender, EventArgs e)
+        {
+            peopleList.Clear();
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            var db = doc.Database;
+
+
+            ObjectIdCollection ids = new ObjectIdCollection();
+            using (Transaction Tx = db.TransactionManager.StartOpenCloseTransaction())
+            {
+                // Tries every handle below Handseed. Unused handles leave the id null.
+                for (long i = 0; i < db.Handseed.Value; i++)
+                {
+                    ObjectId objId = ObjectId.Null;
+                    db.TryGetObjectId(new Handle(i), out objId);
+
+                    if ((objId != ObjectId.Null) && (!objId.IsErased))
+                        ids.Add(objId);
+                }
+
+                foreach (ObjectId objId in ids)
+                {
+                    DBObject obj = Tx.GetObject(objId, OpenMode.ForWrite, true);
+                    if (obj is Entity)
+                    {
+                        // Matching is by runtime class name, so objects reporting any other class
+                        // name are not listed.
+                        if (obj.GetRXClass().Name == "AecDbWall")
+                        {
+                            var room = obj as Wall;
+                            // Convert.ToInt32 rounds half to even, so 2.5 shows as 2. Wall height
+                            // comes from BaseHeight.
+                            peopleList.Add(new BOM() { ClassName = "WALL", ObjectId = obj.ObjectId, Type = "墙", Width = Convert.ToInt32(room.Width), Height = Convert.ToInt32(room.BaseHeight) });
+                        }
+                        if (obj.GetRXClass().Name == "AecDbDoor")
+                        {
+                            var room = obj as Door;
+                            peopleList.Add(new BOM() { ClassName = "DOOR", ObjectId = obj.ObjectId, Type = "门", Width = Convert.ToInt32(room.Width), Height = Convert.ToInt32(room.Height) });
+                        }
+                        if (obj.GetRXClass().Name == "AecDbWindow")
+                        {
+                            var room = obj as Teigha.Aec.Arch.DatabaseServices.Window;
+                            peopleList.Add(new BOM() { ClassName = "WINDOW", ObjectId = obj.ObjectId, Type = "窗", Width = Convert.ToInt32(room.Width), Height = Convert.ToInt32(room.Height) });
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes an edited Width or Height back to a door or window. Wall rows and other columns
+        /// are never written to the drawing.
+        /// </summary>
+        private void CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            var db = doc.Database;
+
+            BOM row = e.Row.Item as BOM;
+            var columnName = e.Column.SortMemberPath;
+            ObjectId dataIndex = row.ObjectId;
+
+            //修改CAD图形上属性
+            using (Transaction trans = db.TransactionManager.StartTransaction())
+            {
+                DBObject obj = trans.GetObject(dataIndex, OpenMode.ForWrite);
+                // The text is read from the editor before the binding commits, so the row object
+                // still holds the old value here.
+                var value = (e.EditingElement as TextBox).Text.ToString();
+                if (row.ClassName == "WINDOW")
+                {
+                    Teigha.Aec.Arch.DatabaseServices.Window WINDOW = obj as Teigha.Aec.Arch.DatabaseServices.Window;
+                    if (columnName == "Width") 
+                    {
+                        // Non-numeric text throws FormatException. The transaction is then
+                        // disposed without commit, so the drawing stays unchanged.
+                        WINDOW.Width = Convert.ToDouble(value);
+                    }
+                    else if (columnName == "Height") 
+                    {
+                        WINDOW.Height = Convert.ToDouble(value);
+                    }
+                }
+                else if (row.ClassName == "DOOR")
+                {
+                    Door DOOR = obj as Door;
+                    if (columnName == "Width")
+                    {
+                        DOOR.Width = Convert.ToDouble(value);
+                    }
+                    else if (columnName == "Height")
+                    {
+                        DOOR.Height = Convert.ToDouble(value);
+                    }
+                }
+                    // Commits for every edit, including ones that changed nothing.
+                    trans.Commit();
+            }
+        }
+    }
+}
