@@ -1,8 +1,6 @@
 using BIMLib.Controls;
 using BIMLib.Models;
 using IntelliCAD.ApplicationServices.Core;
-using IntelliCAD.DatabaseServices;
-using IntelliCAD.Geometry;
 using IntelliCAD.Windows;
 using Newtonsoft.Json;
 using System;

@@ -7,7 +7,6 @@ using Teigha.DatabaseServices;
 using Teigha.GraphicsSystem;
 using Teigha.GraphicsInterface;
 using Teigha.Geometry;
-using Teigha.Colors;
 using IntelliCAD.ApplicationServices;
 using Application = IntelliCAD.ApplicationServices.Core.Application;
 
