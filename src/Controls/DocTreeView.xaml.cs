@@ -165,6 +165,12 @@ namespace BIMLib.Controls
                 case "Delete":
                     Delete(dm);
                     break;
+                case "ReName":
+                    doc.SendStringToExecute("^C_tzgl R " + dm.Title + " ", true, false, true);
+                    break;
+                case "SetupFloor":
+                    Document.SetupFloor(dm);
+                    break;
                 case "SetupRef":
                     Document.CallSetupRefEventHander(dm.Title);
                     break;

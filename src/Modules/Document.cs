@@ -63,6 +63,7 @@ namespace BIMLib.Modules
                 new DocModel() { Title = "平面图", Id = "00010002", ParentId = "0001", Type = "PL", IsShow = false, IsEnabled = false },
                 new DocModel() { Title = "立面图", Id = "00010003", ParentId = "0001", Type = "EL", IsShow = false, IsEnabled = false },
                 new DocModel() { Title = "剖面图", Id = "00010004", ParentId = "0001", Type = "SL", IsShow = false, IsEnabled = false },
+                new DocModel() { Title = "节点图", Id = "00010005", ParentId = "0001", Type = "JD", IsShow = false, IsEnabled = false },
                 new DocModel() { Title = "工作图", Id = "00010006", ParentId = "0001", Type = "WK", IsShow = false, IsEnabled = false },
             };
             // Only "TZ" and "MX" nodes are bound to real layouts here; of the seeded nodes only
@@ -93,13 +94,12 @@ namespace BIMLib.Modules
                 {
                     rootCollection.Add(item);
                 }
+                // Every node gets a Children list, so sheets can be added under any of them.
+                item.Children = new ObservableCollection<DocModel>();
                 foreach (var c in treeList)
                 {
                     if (c.ParentId == item.Id)
                     {
-                        // Children stays null for a node that has no child in the seed list, so
-                        // callers that read Children.Count must only be given nodes that had one.
-                        if (item.Children == null) item.Children = new ObservableCollection<DocModel>();
                         item.Children.Add(c);
                     }
                 }
@@ -189,6 +189,24 @@ namespace BIMLib.Modules
                 if (res2.Status == PromptStatus.Cancel)
                 {
                     return;
+                }
+                var docModel = GetDocModelByTitle(name);
+                if (docModel == null)
+                {
+                    ed.WriteMessage("\n错误:没有此图纸");
+                    return;
+                }
+                var newName = res2.StringResult;
+                docModel.Title = newName;
+                var layoutModel = LayoutCollection.FirstOrDefault(l => l.Title == name);
+                if (layoutModel != null)
+                {
+                    layoutModel.Title = newName;
+                }
+                // A hidden sheet has no layout to rename.
+                if (!LayoutManager.Current.GetLayoutId(name).IsNull)
+                {
+                    LayoutManager.Current.RenameLayout(name, newName);
                 }
             }
         }
@@ -315,6 +333,9 @@ namespace BIMLib.Modules
                 case "EL":
                     name = " T E ";
                     break;
+                case "SL":
+                    name = " T S ";
+                    break;
             }
             var preHead = "^C";
             doc.SendStringToExecute(preHead+"_tzgl" + name, true, false, true);
@@ -358,7 +379,19 @@ namespace BIMLib.Modules
                 }
                 else if (pr.StringResult == "E")
                 {
-                    nodeDocModel = GetDocModel("00010002");
+                    nodeDocModel = GetDocModel("00010003");
+                }
+                else if (pr.StringResult == "S")
+                {
+                    nodeDocModel = GetDocModel("00010004");
+                }
+                else if (pr.StringResult == "J")
+                {
+                    nodeDocModel = GetDocModel("00010005");
+                }
+                else if (pr.StringResult == "W")
+                {
+                    nodeDocModel = GetDocModel("00010006");
                 }
                 var pageNames = new List<string>();
                 // Page setup names for the dialog come from the keys of the plot settings
@@ -369,8 +402,7 @@ namespace BIMLib.Modules
                     pageNames.Add(key);
                 }
                 var newLayoutModel = new LayoutModel { PageName = Project.DefaultPageName };
-                // nodeDocModel is only set for "M" and "E"; the other types reach this line with
-                // null.
+                // A sheet under a floor ("CC") is tied to that floor.
                 if (nodeDocModel.Type == "CC")
                 {
                     newLayoutModel.FloorID = nodeDocModel.Id;
@@ -480,9 +512,14 @@ namespace BIMLib.Modules
         /// </summary>
         public static void ProjectSetup()
         {
-            var model = new ProjectModel() { Title = "" };
+            // The dialog edits a copy, which becomes the project only on OK.
+            var model = Project.Clone();
             var finc = new WindowProjectSetup(model);
             DialogHelper.ShowDialog(finc);
+            if (finc.Result == "ok")
+            {
+                Project = model;
+            }
         }
         #endregion
         /// <summary>
@@ -528,18 +565,16 @@ namespace BIMLib.Modules
         {
             var layoutModel = GetDocModel(idDoc);
             DocModel floorModel = null;
-            // Only sheets ("TZ") take their parent floor's elevation; every other node is placed
-            // at 0.
+            // Only sheets ("TZ") under a floor (a child of the floor group "00010001") take that
+            // floor's elevation; every other node is placed at 0.
             if (layoutModel.Type == "TZ")
             {
                 floorModel = GetDocModel(layoutModel.ParentId);
             }
-            else
+            if (floorModel == null || floorModel.ParentId != "00010001")
             {
                 return 0;
             }
-            // The parent's Property must be FloorModel JSON; for a sheet under a group node such
-            // as work drawings it holds no floor data.
             var data = JsonConvert.DeserializeObject<FloorModel>(floorModel.Property);
             return data.Elevation;
         }
@@ -674,6 +709,23 @@ namespace BIMLib.Modules
                 floorDoc.Children.Insert(index, new DocModel { Title = floorModel.Title, Id = newId, ParentId = floorDoc.Id, Type = "CC", Property = JsonConvert.SerializeObject(floorModel), IsShow = false, IsEnabled = false, Children = new ObservableCollection<DocModel>() });
                 RefreshShowState(floorDoc);
             }
+        }
+
+        /// <summary>
+        /// 楼层设置
+        /// </summary>
+        public static void SetupFloor(DocModel docModel)
+        {
+            var floorModel = JsonHelper.DeserializeFlool(docModel.Property);
+            floorModel.Title = docModel.Title;
+            var finc = new WindowFloor(floorModel);
+            DialogHelper.ShowDialog(finc);
+            if (finc.Result == "cancel")
+            {
+                return;
+            }
+            docModel.Title = floorModel.Title;
+            docModel.Property = JsonHelper.SerializeFloor(floorModel);
         }
 
         /// <summary>
