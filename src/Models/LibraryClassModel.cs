@@ -12,7 +12,7 @@ namespace BIMLib.Models
         [Key]
         public string Id { get; set; }
 
-        public string ParentId { get; set; }
+        public string ParentID { get; set; }
 
         public string Title { get; set; }
 

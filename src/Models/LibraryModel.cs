@@ -8,14 +8,14 @@ namespace BIMLib.Models
     public class LibraryModel
     {
         /// <summary>
-        /// Browsable(false) keeps Id, ClassId, Image and StyleType out of the property grid.
+        /// Browsable(false) keeps Id, ClassID, Image and StyleType out of the property grid.
         /// </summary>
         [Browsable(false)]
         [Key]
         public string Id { get; set; }
 
         [Browsable(false)]
-        public string ClassId { get; set; }
+        public string ClassID { get; set; }
 
         [Category("基本设置")]
         [Display(Name = "名称", Description = "用于对象名称.")]

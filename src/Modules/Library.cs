@@ -109,7 +109,7 @@ namespace BIMLib.Modules
             LibraryClassModel newLibraryClass = new LibraryClassModel()
             {
                 Id = Guid.NewGuid().ToString(),
-                ParentId = parentID,
+                ParentID = parentID,
                 StyleType = styleType,
                 Title = "新类别",
                 CanDelete = true,
@@ -239,7 +239,7 @@ namespace BIMLib.Modules
         {
             // Roots are classes with a null ParentId; a class whose parent is missing from the
             // filtered list is never placed in the tree.
-            ObservableCollection<LibraryClassModel> root = new ObservableCollection<LibraryClassModel>(list.Where(node => node.ParentId == null).ToList());// 根节点
+            ObservableCollection<LibraryClassModel> root = new ObservableCollection<LibraryClassModel>(list.Where(node => node.ParentID == null).ToList());// 根节点
             return SortTreeLibraryClass(list, root);
         }
 
@@ -273,7 +273,7 @@ namespace BIMLib.Modules
             {
                 // Each level filters the whole flat list again, so building costs nodes times
                 // nodes; a parent cycle would recurse without end.
-                var childs = new ObservableCollection<LibraryClassModel>(nodes.Where(node => node.ParentId == root[i].Id).ToList());
+                var childs = new ObservableCollection<LibraryClassModel>(nodes.Where(node => node.ParentID == root[i].Id).ToList());
                 SortTreeLibraryClass(nodes, childs);
                 root[i].Children = childs;
             }
@@ -381,17 +381,18 @@ namespace BIMLib.Modules
             {                
                 Name = objectName,
                 Id = Guid.NewGuid().ToString(),
-                ClassId = winLibManager.CurrentClassId,
+                ClassID = winLibManager.CurrentClassId,
                 FileName = fileName,
                 ObjectName = objectName,
                 Image = ToByteArray(slideObject.Export(120, 120))
             };
             WindowObjectProperty wObjectProperty = new WindowObjectProperty(newLibraryModel);
             DialogHelper.ShowDialog(wObjectProperty);
-            // Only the literal "cancel" aborts; any other result saves the item and adds it to the
-            // open list.
+            // Only the literal "cancel" aborts, showing the manager again; any other result saves
+            // the item and adds it to the open list.
             if(wObjectProperty.Result == "cancel")
             {
+                winLibManager.Visibility = Visibility.Visible;
                 return;
             }
             NewLibraryItem(newLibraryModel);

@@ -234,7 +234,7 @@ namespace BIMLib.Windows
           
             // The search starts under the first root only.
             var tvi0 = (TreeViewItem)(TreeViewClass.ItemContainerGenerator.ContainerFromItem(TreeViewClass.Items[0]));
-            var childItem = FindTreeViewItem(tvi0, newClass.ParentId);
+            var childItem = FindTreeViewItem(tvi0, newClass.ParentID);
             if (childItem != null)
             {
                 // The parent is expanded and laid out before the Add, so a container for the new
@@ -366,7 +366,7 @@ namespace BIMLib.Windows
             var stackPanel = item.Parent as StackPanel;
             // Relies on the TextBlock being the first child of the template's StackPanel.
             var textBlock = stackPanel.Children[0] as TextBlock;
-            // The TextBox binding is OneWay, so the model's Name is not updated. This sets a local
+            // The TextBox binding is OneWay, so the model's Title is not updated. This sets a local
             // value on the TextBlock in place of its binding.
             textBlock.Text = item.Text;
 
@@ -489,7 +489,12 @@ namespace BIMLib.Windows
 
         private void MenuItemInsertLibraryItem_Click(object sender, RoutedEventArgs e)
         {
+            // Inserts as a double click does.
+            var item = sender as MenuItem;
+            var model = item.DataContext as LibraryModel;
+            Close();
 
+            Library.LibraryAction(model.StyleType, model.ObjectName, model.FileName);
         }
         #endregion
     }
