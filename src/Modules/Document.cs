@@ -851,14 +851,18 @@ namespace BIMLib.Modules
                 foreach (var tsid in tsIds)
                 {
                     var textStyle = (TextStyleTableRecord)tr.GetObject(tsid, OpenMode.ForRead);
-                    // Only styles with a big font set are checked, and only when that big font is
-                    // missing from the given list.
+                    // A style with a big font set is checked on that big font, any other style on
+                    // its font file; a name missing from the given list collects the style.
                     if (textStyle.BigFontFileName!="")
                     {
                         if (!bigfontNames.Contains(textStyle.BigFontFileName.ToLower()))
                         {
                             textStyleTableRecords.Add(textStyle);
                         }
+                    }
+                    else if (!fontNames.Contains(textStyle.FileName.ToLower()))
+                    {
+                        textStyleTableRecords.Add(textStyle);
                     }
                 }
                 if (textStyleTableRecords.Count == 0)

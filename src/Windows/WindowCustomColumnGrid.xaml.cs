@@ -279,15 +279,16 @@ namespace BIMLib.Windows
             if (e.Key == System.Windows.Input.Key.Space || e.Key == System.Windows.Input.Key.Return)
             {
                 
-                // Space or Return replaces the current side with the typed list. Each token must
-                // parse as an int, else int.Parse throws, and each becomes one bay of count 1.
+                // Space or Return replaces the current side with the typed list. Each word is a
+                // bay of count 1, or a*b for bay a repeated b times as RefreshInput writes it.
                 this._columnGridDict[_currColumnGridData].Clear();
                 string input= textBoxInput.Text.Trim();
                 string[] inputArr = input.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                 foreach (string s in inputArr)
                 {
-                    this._columnGridDict[_currColumnGridData].Add(new ColumnGrid { Name = int.Parse(s), Num = 1 });
+                    var bay = s.Split('*');
+                    this._columnGridDict[_currColumnGridData].Add(new ColumnGrid { Name = int.Parse(bay[0]), Num = bay.Length > 1 ? int.Parse(bay[1]) : 1 });
                 }
                 GenColumnGrid();
             }
