@@ -49,7 +49,7 @@ namespace Teigha.DatabaseServices
 
         public MeasurementValue Measurement => MeasurementValue.Metric;
 
-        public string Filename { get; private set; }
+        private string Filename { get; set; }
 
         internal string CurrentLayoutName { get; set; }
 

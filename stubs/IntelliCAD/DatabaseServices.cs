@@ -96,8 +96,6 @@ namespace Teigha.DatabaseServices
     {
         public ObjectId ObjectId { get; private set; }
 
-        public Handle Handle { get; private set; }
-
         public Database Database { get; private set; }
 
         public bool IsErased { get; private set; }
@@ -108,7 +106,6 @@ namespace Teigha.DatabaseServices
         {
             if (Database != null) return;
             Database = db;
-            Handle = new Handle(db.Objects.Count);
             db.Objects.Add(this);
             ObjectId = ObjectId.Register(this);
         }
@@ -349,12 +346,6 @@ namespace Teigha.DatabaseServices
 
     public struct Extents3d
     {
-        public Extents3d(Point3d min, Point3d max)
-        {
-            MinPoint = min;
-            MaxPoint = max;
-        }
-
         public Point3d MinPoint { get; }
 
         public Point3d MaxPoint { get; }

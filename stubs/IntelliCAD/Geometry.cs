@@ -27,20 +27,14 @@ namespace Teigha.Geometry
         public override int GetHashCode() => (X, Y, Z).GetHashCode();
     }
 
+    /// <summary>
+    /// 方向；替身的视口不用坐标轴方向
+    /// </summary>
     public struct Vector3d
     {
         public Vector3d(double x, double y, double z)
         {
-            X = x;
-            Y = y;
-            Z = z;
         }
-
-        public double X { get; }
-
-        public double Y { get; }
-
-        public double Z { get; }
     }
 
     /// <summary>

@@ -94,10 +94,7 @@ namespace Teigha.GraphicsInterface
     {
         public ContextForDbDatabase(Database database)
         {
-            Database = database;
         }
-
-        public Database Database { get; }
 
         public bool UseGsModel { get; set; }
 
