@@ -46,6 +46,7 @@ namespace BIMLib.Common
             {
                 //还原保存的大小
                 var ds = System.Windows.Rect.Parse(string.Format("{0}", reg.GetValue("Bounds")));
+                win.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
                 win.Top = ds.Top;
                 win.Left = ds.Left;
                 win.Height = ds.Height;

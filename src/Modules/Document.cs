@@ -492,10 +492,9 @@ namespace BIMLib.Modules
                     LayoutManager.Current.DeleteLayout(name);
                 }
 
-                // First throws if the name is not in LayoutCollection, which happens for sheets
-                // that were not added in this session.
-                var layoutModel = LayoutCollection.First(l => l.Title == name);
-                LayoutCollection.Remove(layoutModel);
+                // Floors and sheets that were not added in this session have no LayoutModel.
+                var layoutModel = LayoutCollection.FirstOrDefault(l => l.Title == name);
+                if (layoutModel != null) LayoutCollection.Remove(layoutModel);
                 var model = GetDocModelByTitle(name);
                 // model is null when the title is not in the tree, and this line then throws.
                 var pModel = GetDocModel(model.ParentId);

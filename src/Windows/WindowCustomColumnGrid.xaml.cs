@@ -202,6 +202,32 @@ namespace BIMLib.Windows
                 }
             }
 
+            //右网格
+            if (this._columnGridDict["rightColumnGrid"].Count > 0)
+            {
+                y = 0.0;
+                // With a left grid, right lines start at xEnd - 1000 - XTotal + 500 and are yellow,
+                // as the up lines are against the down lines.
+                bool hasLeft = this._columnGridDict["leftColumnGrid"].Count > 0;
+                double xStartTemp = hasLeft ? xEnd - 1000 - this._totalModel.XTotal + 500 : -1000.0;
+                int color = hasLeft ? (int)ColorIndex.Yellow : (int)ColorIndex.Green;
+                line = new Line(new Point3d(xStartTemp, y, 0.0), new Point3d(xEnd, y, 0.0));
+                line.ColorIndex = color;
+                entities.Add(line);
+
+                foreach (ColumnGrid columnGrid in this._columnGridDict["rightColumnGrid"])
+                {
+                    for (int i = 0; i < columnGrid.Num; i++)
+                    {
+                        y += columnGrid.Name;
+
+                        line = new Line(new Point3d(xStartTemp, y, 0.0), new Point3d(xEnd, y, 0.0));
+                        line.ColorIndex = color;
+                        entities.Add(line);
+                    }
+                }
+            }
+
             _dview.Clear();
             _dview.AddBasePoint(80);
             _dview.AddEntity(entities);

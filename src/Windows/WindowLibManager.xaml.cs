@@ -80,6 +80,7 @@ namespace BIMLib.Windows
                     break;
                 case ".sld":
                     _slide = new SlideObject(dialog.FileName);
+                    _slideLib = new SlideLibObject();
                     break;
             }
 
@@ -95,8 +96,7 @@ namespace BIMLib.Windows
             var originPt1 = ListViewLibrary.PointToScreen(new Point(0, 0));
             var slmVignettes = new ObservableCollection<SlmVignette>();
 
-            // _slideLib keeps the last opened library. Once a .slb with slides has been loaded,
-            // this branch runs even after a .sld is chosen.
+            // Choosing a .sld empties _slideLib, so this branch runs only for a library.
             if (_slideLib._Slides.Count > 0)
             {
                 foreach (var slide in _slideLib._Slides)
@@ -122,20 +122,16 @@ namespace BIMLib.Windows
             }
             else
             {
-                // The preview image comes from the stored record with this fixed id. The exported
-                // image of _slide is only what gets saved.
-                var libObject = Library.GetLibraryById("00bd988f-80f5-4767-8afe-4d427cec5df2");
-
                 slmVignettes.Add(new SlmVignette()
                 {
                     Name = _slide._Name,
                     Type = _slide._Size.Width.ToString() + "x" + _slide._Size.Height.ToString(),
-                    Image = Library.ToImage(libObject.Image)
+                    Image = _slide.Export(200, 150)
                 });
 
                 var libObject1 = new LibraryModel();
                 libObject1.Id = Guid.NewGuid().ToString();
-                libObject1.Name = "Test003";
+                libObject1.Name = _slide._Name;
                 libObject1.Image = Library.ToByteArray(_slide.Export(120, 120));
 
                 Library.SaveLibrary(libObject1);

@@ -27,6 +27,12 @@ namespace IntelliCAD.Windows
         {
             Title = name;
             Content = _tabs;
+            // 关闭时只隐藏，可再显示
+            Closing += (s, e) =>
+            {
+                e.Cancel = true;
+                Hide();
+            };
         }
 
         public new PaletteSetStyles Style { get; set; }

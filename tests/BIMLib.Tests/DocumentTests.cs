@@ -100,6 +100,9 @@ namespace BIMLib.Tests
             Assert.Contains("必须有个图纸窗口显示", Run("^C_tzgl D A2 "));
             Assert.True(Layouts.Contains("A2"));
             Assert.Equal(new[] { "A2" }, WorkSheets);
+
+            Run("^C_tzgl D 一层 ");
+            Assert.DoesNotContain(Document.GetDocModel("00010001").Children, d => d.Title == "一层");
         }
 
         [Fact]

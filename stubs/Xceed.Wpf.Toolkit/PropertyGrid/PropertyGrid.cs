@@ -80,7 +80,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         private static FrameworkElement CreateEditor(object obj, PropertyInfo p)
         {
             var readOnly = p.GetCustomAttribute<ReadOnlyAttribute>()?.IsReadOnly == true || !p.CanWrite;
-            var binding = new Binding(p.Name) { Source = obj, Mode = readOnly ? BindingMode.OneWay : BindingMode.TwoWay };
+            var binding = new Binding(p.Name) { Source = obj, Mode = readOnly ? BindingMode.OneWay : BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
             var source = p.GetCustomAttribute<ItemsSourceAttribute>();
             if (source != null)
             {
