@@ -237,7 +237,7 @@ namespace BIMLib.Modules
         /// <returns></returns>
         private static ObservableCollection<LibraryClassModel> GenTreeLibraryClass(ObservableCollection<LibraryClassModel> list)
         {
-            // Roots are classes with a null ParentId; a class whose parent is missing from the
+            // Roots are classes with a null ParentID; a class whose parent is missing from the
             // filtered list is never placed in the tree.
             ObservableCollection<LibraryClassModel> root = new ObservableCollection<LibraryClassModel>(list.Where(node => node.ParentID == null).ToList());// 根节点
             return SortTreeLibraryClass(list, root);
