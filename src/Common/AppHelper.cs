@@ -23,7 +23,7 @@ namespace BIMLib.Common
                 return;
             }
             // The process is started without waiting for it to exit.
-            var process = new System.Diagnostics.Process();
+            using var process = new System.Diagnostics.Process();
             process.StartInfo.FileName = path;
             process.Start();
         }
@@ -39,7 +39,7 @@ namespace BIMLib.Common
                 MessageBox.Show("星桥平台客户端没有安装！","提示");
                 return;
             }
-            var process = new System.Diagnostics.Process();
+            using var process = new System.Diagnostics.Process();
             process.StartInfo.FileName = path;
             process.Start();
         }

@@ -41,7 +41,7 @@ namespace BIMLib.Common
             string profileName = IntelliCAD.ApplicationServices.Core.Application.GetSystemVariable("CPROFILE").ToString();
             // Size and position are kept per CAD profile and per dialog Guid under
             // HKEY_CURRENT_USER.
-            var reg = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\" + SysHelper.KEY_ALDBIM_Profiles + "\\" + profileName + "\\Dialogs\\"+win.Guid.ToString());
+            using var reg = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\" + SysHelper.KEY_ALDBIM_Profiles + "\\" + profileName + "\\Dialogs\\"+win.Guid.ToString());
             if (reg != null)
             {
                 //还原保存的大小
@@ -71,7 +71,7 @@ namespace BIMLib.Common
             var win = sender as WinBase;
             string profileName = IntelliCAD.ApplicationServices.Core.Application.GetSystemVariable("CPROFILE").ToString();
             // CreateSubKey opens the key, or creates it the first time.
-            var reg = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\" + SysHelper.KEY_ALDBIM_Profiles + "\\" + profileName + "\\Dialogs\\"+win.Guid.ToString());
+            using var reg = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\" + SysHelper.KEY_ALDBIM_Profiles + "\\" + profileName + "\\Dialogs\\"+win.Guid.ToString());
             //保存窗体位置和大小
             reg.SetValue("Bounds", win.RestoreBounds);
         }

@@ -74,7 +74,7 @@ namespace BIMLib.Controls
 
                 case "PR":
                     menus.Add(new MenuItem() { Header = "项目设置", Name="ProjectSetup" });
-                    menus.Add(new MenuItem() { Header = "发布项目", Name = "ProjectSetup" });
+                    menus.Add(new MenuItem() { Header = "发布项目", Name = "PublishProject" });
                     break;
                 case "MX":
                     menus.Add(new MenuItem() { Header = "置为当前", Name = "SetCurrent" });

@@ -24,8 +24,10 @@ namespace BIMLib.Controls
             ICollectionView view = CollectionViewSource.GetDefaultView(CollectionModel);
             // Items are grouped by their GroupName property.
             view.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
-            // With a single group, the header underline is dropped. This must run before
-            // InitializeComponent, because the template reads the static value through x:Static.
+            // With a single group, the header underline is dropped; it is set again for each
+            // list box. This must run before InitializeComponent, because the template reads the
+            // static value through x:Static.
+            BorderThickness = new Thickness(0, 0, 0, 1);
             if (view.Groups.Count == 1)
             {
                 BorderThickness = new Thickness(0, 0, 0, 0);

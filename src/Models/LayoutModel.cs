@@ -59,8 +59,8 @@ namespace BIMLib.Models
                 ItemCollection cl = new ItemCollection();
                 foreach (var item in FloorList)
                 {
-                    // Each floor shows its Value text and stores its Key, so FloorID holds the
-                    // floor key.
+                    // FloorList pairs each floor's title (Key) with its Id (Value); the floor shows
+                    // its title and stores its Id, so FloorID holds the floor Id.
                     cl.Add(item.Value, item.Key);
                 }
                 return cl;

@@ -183,9 +183,9 @@ namespace BIMLib.Modules
             if (listBoxModel.Command != null)
             {
                 // Focus moves to the drawing window first so the sent command runs there and not
-                // in the palette.
-                Application.DocumentManager.MdiActiveDocument.Window.SetFocus();
-                Application.DocumentManager.MdiActiveDocument.SendStringToExecute(listBoxModel.Command, true, false, true);
+                // in the palette; with no drawing open the command is not sent.
+                Application.DocumentManager.MdiActiveDocument?.Window.SetFocus();
+                Application.DocumentManager.MdiActiveDocument?.SendStringToExecute(listBoxModel.Command, true, false, true);
             }
 
             MenuSelectionChangedEventHander?.Invoke(listBoxModel.Command);
