@@ -14,7 +14,7 @@ namespace BIMLib.Windows
 {
     /// <summary>
     /// Draws a drawing database into a WinForms panel through a Teigha graphics device. Dispose
-    /// releases both the device and whichever database the constructor set.
+    /// releases the device, and the database only when the view read it from a file.
     /// </summary>
     public class DwgView : IDisposable
     {
@@ -23,6 +23,7 @@ namespace BIMLib.Windows
         private System.Drawing.Graphics _graphics = null;
         private Database _db;
         private ObjectIdCollection _basePoint;
+        private bool _ownsDb;
 
         public System.Windows.Forms.Panel Panel
         {
@@ -83,6 +84,7 @@ namespace BIMLib.Windows
             // with shared access and an empty password.
             _db = new Database(false, true);
             _db.ReadDwgFile(dwgFileName, FileOpenMode.OpenForReadAndAllShare, true, "");
+            _ownsDb = true;
             _panel = panel;
             InitializeGraphics();
         }
@@ -152,7 +154,7 @@ namespace BIMLib.Windows
                 foreach (Teigha.DatabaseServices.Entity ent in ents)
                 {
                     BTR.AppendEntity(ent);
-                    Tx.AddNewlyCreatedDBObject(ent, false);
+                    Tx.AddNewlyCreatedDBObject(ent, true);
                 }
                 Tx.Commit();
             }
@@ -166,7 +168,7 @@ namespace BIMLib.Windows
                 foreach (Teigha.DatabaseServices.Entity ent in ents)
                 {
                     BTR.AppendEntity(ent);
-                    Tx.AddNewlyCreatedDBObject(ent, false);
+                    Tx.AddNewlyCreatedDBObject(ent, true);
                 }
                 Tx.Commit();
             }
@@ -185,13 +187,13 @@ namespace BIMLib.Windows
                 BlockTableRecord BTR = Tx.GetObject(_db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
                 Line line = new Line(new Point3d((0 - length), (0 - length), 0), new Point3d(length, length, 0));
                 BTR.AppendEntity(line);
-                Tx.AddNewlyCreatedDBObject(line, false);
+                Tx.AddNewlyCreatedDBObject(line, true);
 
                 _basePoint.Add(line.ObjectId);
 
                 Line line1 = new Line(new Point3d((0 - length), length, 0), new Point3d(length, (0 - length), 0));
                 BTR.AppendEntity(line1);
-                Tx.AddNewlyCreatedDBObject(line1, false);
+                Tx.AddNewlyCreatedDBObject(line1, true);
 
                 _basePoint.Add(line1.ObjectId);
 
@@ -218,6 +220,7 @@ namespace BIMLib.Windows
                 }
                 Tx.Commit();
             }
+            _basePoint = null;
         }
 
         /// <summary>
@@ -320,6 +323,7 @@ namespace BIMLib.Windows
                     else
                     {
                         Teigha.DatabaseServices.Viewport viewport = (Teigha.DatabaseServices.Viewport)id.GetObject(OpenMode.ForRead);
+                        extents.AddExtents(viewport.GeometricExtents);
                     }
                 }
                 extents.TransformBy(view.ViewingMatrix);
@@ -394,14 +398,19 @@ namespace BIMLib.Windows
         public void Dispose()
         {
             // The device is released before the database it renders. Nulling both makes repeated
-            // Dispose calls harmless.
+            // Dispose calls harmless. The active document's database stays open.
             if (_dev != null)
             {
                 _dev.Dispose();
                 _dev = null;
             }
+            _panel.Resize -= OnReSize;
+            _panel.Paint -= OnPaint;
+            // Disposing the Graphics also releases the HDC handed to the device.
+            _graphics?.Dispose();
+            _graphics = null;
 
-            if (_db != null)
+            if (_db != null && _ownsDb)
             {
                 _db.Dispose();
                 _db = null;

@@ -39,8 +39,8 @@ namespace BIMLib.Windows
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value == null || !(value is string) || (value as string).Substring(0, 7) == "Images\\" || File.Exists((value as String))
-                || (value as string).Substring(0, 4).ToLower() == "http" || (value as string).Substring(0, 3).ToLower() == "ftp")
+            if (value == null || !(value is string) || (value as string).StartsWith("Images\\") || File.Exists((value as String))
+                || (value as string).ToLower().StartsWith("http") || (value as string).ToLower().StartsWith("ftp"))
                 return value;
 
             string[] sts = (value as string).Split(':');
@@ -49,7 +49,7 @@ namespace BIMLib.Windows
             if (sts.Length == 3)
             {
                 sts[1] = sts[0] + ":" + sts[1];
-                sts = sts.Where(w => w != sts[0]).ToArray();
+                sts = sts.Skip(1).ToArray();
             }
 
             BitmapImage src = null;
@@ -142,7 +142,10 @@ namespace BIMLib.Windows
                 }
             }
 
-            return new CroppedBitmap(source, new Int32Rect(minX, minY, maxX - minX, maxY - minY));
+            // A fully transparent image has no box to crop to and is kept whole.
+            if (maxX < minX)
+                return source;
+            return new CroppedBitmap(source, new Int32Rect(minX, minY, maxX - minX + 1, maxY - minY + 1));
         }
 
         #endregion// IValueConverter member

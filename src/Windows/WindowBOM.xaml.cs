@@ -62,7 +62,7 @@ namespace BIMLib.Windows
 
                 foreach (ObjectId objId in ids)
                 {
-                    DBObject obj = Tx.GetObject(objId, OpenMode.ForWrite, true);
+                    DBObject obj = Tx.GetObject(objId, OpenMode.ForRead, true);
                     if (obj is Entity)
                     {
                         // Matching is by runtime class name, so objects reporting any other class
@@ -109,13 +109,14 @@ namespace BIMLib.Windows
                 // The text is read from the editor before the binding commits, so the row object
                 // still holds the old value here.
                 var value = (e.EditingElement as TextBox).Text.ToString();
+                // Width or Height text that is not a number is refused, and the cell stays in
+                // edit; the drawing stays unchanged.
+                if ((columnName == "Width" || columnName == "Height") && !double.TryParse(value, out _)) { e.Cancel = true; return; }
                 if (row.ClassName == "WINDOW")
                 {
                     Teigha.Aec.Arch.DatabaseServices.Window WINDOW = obj as Teigha.Aec.Arch.DatabaseServices.Window;
                     if (columnName == "Width") 
                     {
-                        // Non-numeric text throws FormatException. The transaction is then
-                        // disposed without commit, so the drawing stays unchanged.
                         WINDOW.Width = Convert.ToDouble(value);
                     }
                     else if (columnName == "Height") 

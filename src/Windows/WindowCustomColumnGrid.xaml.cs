@@ -170,9 +170,9 @@ namespace BIMLib.Windows
                         x += columnGrid.Name;
                         if (x == this._totalModel.XTotal) continue;
 
-                        // With a down grid, up lines start at yEnd - 1000 - YTotal + 500, which is
-                        // 500 when YTotal is nonzero, and are yellow to tell them apart.
-                        line = new Line(new Point3d(x, this._columnGridDict["downColumnGrid"].Count > 0 ? yEnd - 1000 - this._totalModel.YTotal + 500 : -1000.0, 0.0), new Point3d(x, yEnd, 0.0));
+                        // With a down grid, up lines start at yStartTemp, where the down lines end,
+                        // and are yellow to tell them apart.
+                        line = new Line(new Point3d(x, this._columnGridDict["downColumnGrid"].Count > 0 ? yStartTemp : -1000.0, 0.0), new Point3d(x, yEnd, 0.0));
                         line.ColorIndex = this._columnGridDict["downColumnGrid"].Count > 0 ? (int)ColorIndex.Yellow : (int)ColorIndex.Red;
                         entities.Add(line);
                     }
@@ -314,7 +314,10 @@ namespace BIMLib.Windows
                 foreach (string s in inputArr)
                 {
                     var bay = s.Split('*');
-                    this._columnGridDict[_currColumnGridData].Add(new ColumnGrid { Name = int.Parse(bay[0]), Num = bay.Length > 1 ? int.Parse(bay[1]) : 1 });
+                    int num = 1;
+                    // A word that is not a number, or a*b with a part that is not, is skipped.
+                    if (!int.TryParse(bay[0], out int name) || (bay.Length > 1 && !int.TryParse(bay[1], out num))) continue;
+                    this._columnGridDict[_currColumnGridData].Add(new ColumnGrid { Name = name, Num = num });
                 }
                 GenColumnGrid();
             }

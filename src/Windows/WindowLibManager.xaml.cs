@@ -146,6 +146,8 @@ namespace BIMLib.Windows
 
         private void OnLibraryItemDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            // A slide preview (SlmVignette) is not a style and has nothing to insert.
+            if (!((sender as ListViewItem).DataContext is LibraryModel)) return;
             // The window closes before the action runs, but the item's DataContext can still be
             // read afterwards.
             Close();
@@ -184,11 +186,11 @@ namespace BIMLib.Windows
 
             Console.WriteLine("dVer:" + dVer.ToString() + " dViewport:" + dViewport.ToString() + " dExtent:" + dExtent.ToString());
 
-            // An offset of exactly 0 never counts as the bottom, and the end test is exact
-            // equality, e.g. 300 + 200 == 500.
+            // An offset of exactly 0 never counts as the bottom, and the end test allows for
+            // fractional offsets, e.g. 299.6 + 200 against 500.
             if (dVer != 0)
             {
-                if ((dVer + dViewport) == dExtent)
+                if (Math.Abs((dVer + dViewport) - dExtent) < 1)
                 {
                     flag = true;
                 }
@@ -228,9 +230,9 @@ namespace BIMLib.Windows
                 model.Children = new ObservableCollection<LibraryClassModel>();
             }
           
-            // The search starts under the first root only.
+            // The search runs under every root.
             var tvi0 = (TreeViewItem)(TreeViewClass.ItemContainerGenerator.ContainerFromItem(TreeViewClass.Items[0]));
-            var childItem = FindTreeViewItem(tvi0, newClass.ParentID);
+            var childItem = FindTreeViewItem(TreeViewClass, newClass.ParentID);
             if (childItem != null)
             {
                 // The parent is expanded and laid out before the Add, so a container for the new
@@ -241,6 +243,8 @@ namespace BIMLib.Windows
 
             model.Children.Add(newClass);
             var childItem1 = FindTreeViewItem(childItem, newClass.Id);
+            // Without a container for the new class there is nothing to rename in place.
+            if (childItem1 == null) return;
 
             var textBlock = SearchVisualTree<TextBlock>(tvi0);
 
@@ -314,8 +318,8 @@ namespace BIMLib.Windows
             }
             else
             {
-                // Every container's DataContext must be a LibraryClassModel, or this cast throws.
-                var currId = ((LibraryClassModel)container.DataContext).Id;
+                // The TreeView itself holds no LibraryClassModel, so its roots are searched.
+                var currId = (container.DataContext as LibraryClassModel)?.Id;
                 if(currId==id)
                 {
                     return container as TreeViewItem;
@@ -447,9 +451,8 @@ namespace BIMLib.Windows
             var item = sender as MenuItem;
             var model = item.DataContext as LibraryClassModel;
 
-            var tvi0 = (TreeViewItem)(TreeViewClass.ItemContainerGenerator.ContainerFromItem(TreeViewClass.Items[0]));
             // Only finds nodes whose containers exist, so the node must be visible in the tree.
-            var childItem = FindTreeViewItem(tvi0, model.Id);
+            var childItem = FindTreeViewItem(TreeViewClass, model.Id);
          
             var textBlockTitle = SearchVisualTree<TextBlock>(childItem);
             textBlockTitle.Visibility = Visibility.Collapsed;
@@ -476,6 +479,8 @@ namespace BIMLib.Windows
         {
             var item = sender as MenuItem;
             var model = item.DataContext as LibraryModel;
+            // A slide preview (SlmVignette) is no stored style.
+            if (model == null) return;
             var id = model.Id;
             Library.DeleteLibrary(id);
 
@@ -488,6 +493,7 @@ namespace BIMLib.Windows
             // Inserts as a double click does.
             var item = sender as MenuItem;
             var model = item.DataContext as LibraryModel;
+            if (model == null) return;
             Close();
 
             Library.LibraryAction(model.StyleType, model.ObjectName, model.FileName);

@@ -55,7 +55,9 @@ namespace BIMLib.Windows
         private void ButtonOK_Click(object sender, RoutedEventArgs e)
         {
             // DialogResult can only be set when the window was opened with ShowDialog. The chosen
-            // name is left in the static Document.m_replaceFontName for the caller.
+            // name is left in the static Document.m_replaceFontName for the caller. Without a
+            // chosen font, OK does nothing.
+            if ((m_isBigFont ? ListboxBFont : ListboxXFont).SelectedItem == null) return;
             DialogResult = true;
             if (m_isBigFont)
             {

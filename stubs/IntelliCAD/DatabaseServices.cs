@@ -239,6 +239,11 @@ namespace Teigha.DatabaseServices
         public int ColorIndex { get; set; } = 256;
 
         /// <summary>
+        /// 替身不计算几何范围，给出空范围
+        /// </summary>
+        public Extents3d GeometricExtents => new Extents3d();
+
+        /// <summary>
         /// 替身文件格式中的一行；不能保存的实体为 null
         /// </summary>
         internal virtual string ToText() => null;
@@ -346,9 +351,15 @@ namespace Teigha.DatabaseServices
 
     public struct Extents3d
     {
-        public Point3d MinPoint { get; }
+        public Point3d MinPoint { get; private set; }
 
-        public Point3d MaxPoint { get; }
+        public Point3d MaxPoint { get; private set; }
+
+        public void AddExtents(Extents3d src)
+        {
+            MinPoint = new Point3d(Math.Min(MinPoint.X, src.MinPoint.X), Math.Min(MinPoint.Y, src.MinPoint.Y), Math.Min(MinPoint.Z, src.MinPoint.Z));
+            MaxPoint = new Point3d(Math.Max(MaxPoint.X, src.MaxPoint.X), Math.Max(MaxPoint.Y, src.MaxPoint.Y), Math.Max(MaxPoint.Z, src.MaxPoint.Z));
+        }
 
         public void TransformBy(Matrix3d matrix)
         {
