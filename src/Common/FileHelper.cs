@@ -10,7 +10,7 @@ namespace BIMLib.Common
         /// <summary>
         /// 复制文件，覆盖已有的文件
         /// </summary>
-        public static void CoppyFile(string source, string target)
+        public static void CopyFile(string source, string target)
         {
             File.Copy(source, target, true);
         }

@@ -35,7 +35,7 @@ namespace BIMLib.Common
         {
             return JsonConvert.DeserializeObject<BIMLib.Models.ProjectModel>(str);
         }
-        public static BIMLib.Models.FloorModel DeserializeFlool(string str)
+        public static BIMLib.Models.FloorModel DeserializeFloor(string str)
         {
             return JsonConvert.DeserializeObject<BIMLib.Models.FloorModel>(str);
         }

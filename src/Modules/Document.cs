@@ -155,7 +155,7 @@ namespace BIMLib.Modules
             }
             else if (pr.StringResult == "RENAME" || pr.StringResult == "R")
             {
-                RenName();
+                Rename();
             }
             else if (pr.StringResult == "DELETE" || pr.StringResult == "D")
             {
@@ -165,7 +165,7 @@ namespace BIMLib.Modules
         /// <summary>
         /// 对图纸进行重命名
         /// </summary>
-        private static void RenName()
+        private static void Rename()
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
             var ed = doc.Editor;
@@ -715,7 +715,7 @@ namespace BIMLib.Modules
         /// </summary>
         public static void SetupFloor(DocModel docModel)
         {
-            var floorModel = JsonHelper.DeserializeFlool(docModel.Property);
+            var floorModel = JsonHelper.DeserializeFloor(docModel.Property);
             floorModel.Title = docModel.Title;
             var finc = new WindowFloor(floorModel);
             DialogHelper.ShowDialog(finc);
@@ -908,7 +908,7 @@ namespace BIMLib.Modules
             // under the name given.
             var refPath = Environment.GetEnvironmentVariable("TEMP") + "\\" + fileName;
             var p = AppDomain.CurrentDomain.BaseDirectory+"Templates\\"+"ref.dwg";
-            FileHelper.CoppyFile(p, refPath);
+            FileHelper.CopyFile(p, refPath);
             return refPath;
         }
     }

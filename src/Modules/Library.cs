@@ -405,29 +405,29 @@ namespace BIMLib.Modules
             // Library drawings roll over at 8 MB (1024 * 1024 * 8 = 8388608 bytes).
             long bufferSize = 1024 * 1024 * 8;
             string dirPath = AppDomain.CurrentDomain.BaseDirectory + @"Library";
-            string targerFileName = "";
+            string targetFileName = "";
             // Names are zero-padded, so a descending string sort puts the highest number first; an
             // empty folder makes libs[0] throw.
             var libs = Directory.GetFiles(dirPath, "Library*.dwg").OrderByDescending(f => f).ToArray();
-            targerFileName = libs[0];
-            long bufferLength = new FileInfo(targerFileName).Length;
+            targetFileName = libs[0];
+            long bufferLength = new FileInfo(targetFileName).Length;
             if (bufferLength > bufferSize)
             {
                 //名称+1
-                string name = new FileInfo(targerFileName).Name;
+                string name = new FileInfo(targetFileName).Name;
                 // Reads the 8 digits after "Library", so "Library00000003.dwg" gives 3 and the
                 // next file is "Library00000004.dwg".
                 int n = int.Parse(name.Substring(7, 8)) + 1;
                
-                targerFileName = dirPath + @"\Library" + n.ToString().PadLeft(8, '0') + ".dwg";
+                targetFileName = dirPath + @"\Library" + n.ToString().PadLeft(8, '0') + ".dwg";
                 string sourceFileName = AppDomain.CurrentDomain.BaseDirectory + @"Templates\Library.dwg";
                 //新建文件
                 FileInfo fileInfo = new FileInfo(sourceFileName);
                 // A new library file starts as a copy of the template; CopyTo throws if that name
                 // already exists.
-                fileInfo.CopyTo(targerFileName);
+                fileInfo.CopyTo(targetFileName);
             }
-            return targerFileName;
+            return targetFileName;
         }
 
         public static string GetTempSldFileName()

@@ -13,7 +13,7 @@ using Teigha.Geometry;
 namespace BIMLib.Windows
 {
     /// <summary>
-    /// WindowCutomColumnGrid.xaml 的交互逻辑
+    /// WindowCustomColumnGrid.xaml 的交互逻辑
     /// </summary>
     public partial class WindowCustomColumnGrid : WinBase
     {
@@ -85,7 +85,7 @@ namespace BIMLib.Windows
             // The preview works on a copy of the BASEFILE template, and ButtonOK_Click saves that
             // copy.
             string gridTempFile = IntelliCAD.ApplicationServices.Core.Application.GetSystemVariable("LOGFILEPATH").ToString() + "gridtemp.dwg";
-            FileHelper.CoppyFile(AppDomain.CurrentDomain.BaseDirectory + IntelliCAD.ApplicationServices.Core.Application.GetSystemVariable("BASEFILE").ToString(), gridTempFile);
+            FileHelper.CopyFile(AppDomain.CurrentDomain.BaseDirectory + IntelliCAD.ApplicationServices.Core.Application.GetSystemVariable("BASEFILE").ToString(), gridTempFile);
 
             _dview = new DwgView(PanelDwg, gridTempFile);
             _dview.ZoomExtents();

@@ -169,7 +169,7 @@ namespace BIMLib.Windows
             if (scrollViewer != null)
             {
                 Console.WriteLine(e.VerticalOffset.ToString());
-                if (IsVerticalScrollBarAtButtom(scrollViewer))
+                if (IsVerticalScrollBarAtBottom(scrollViewer))
                 {
                     TextBlockMsg.Text = "底部";
                 }
@@ -177,7 +177,7 @@ namespace BIMLib.Windows
         }
 
         //判定scroll是否在底部
-        public bool IsVerticalScrollBarAtButtom(ScrollViewer s)
+        public bool IsVerticalScrollBarAtBottom(ScrollViewer s)
         {
             bool flag = false;
             var dVer = s.VerticalOffset;
