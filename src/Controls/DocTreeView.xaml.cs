@@ -144,8 +144,7 @@ namespace BIMLib.Controls
             var dm = mi.DataContext as DocModel;
             // Actions are chosen by Name, not Header. Each Name set in the menu must match a case
             // label here.
-            string Name = mi.Name;
-            switch (Name)
+            switch (mi.Name)
             {
                 case "ProjectSetup":
                     // The ^C prefix cancels any running command, so _xmsz starts from a clean

@@ -80,7 +80,7 @@ namespace BIMLib.Models
         }
     }
 
-    public static class ExtensionClass
+    public static class DocModelExtensions
     {
         /// <summary>
         /// Walks the tree depth-first from root itself, without recursion; children come out in

@@ -513,9 +513,9 @@ namespace BIMLib.Modules
         {
             // The dialog edits a copy, which becomes the project only on OK.
             var model = Project.Clone();
-            var finc = new WindowProjectSetup(model);
-            DialogHelper.ShowDialog(finc);
-            if (finc.Result == "ok")
+            var winSetup = new WindowProjectSetup(model);
+            DialogHelper.ShowDialog(winSetup);
+            if (winSetup.Result == "ok")
             {
                 Project = model;
             }
@@ -547,12 +547,12 @@ namespace BIMLib.Modules
             ObjectContextManager ocm = db.ObjectContextManager;
             ObjectContextCollection occ = ocm.GetContextCollection("ACDB_ANNOTATIONSCALES");
             // The 1:100 scale must already exist in the drawing's annotation scales; otherwise
-            // sanno is null and the next line throws.
-            var sanno = occ.GetContext("1:100") as AnnotationScale;
-            vp.AnnotationScale = sanno;
+            // annotationScale is null and the next line throws.
+            var annotationScale = occ.GetContext("1:100") as AnnotationScale;
+            vp.AnnotationScale = annotationScale;
             // CustomScale uses the same value as the annotation scale so the view zoom matches the
             // annotation size.
-            vp.CustomScale = sanno.Scale;
+            vp.CustomScale = annotationScale.Scale;
         }
 
         /// <summary>
@@ -639,8 +639,8 @@ namespace BIMLib.Modules
                     // Showing again reattaches the layout object stored in LayoutID; opening
                     // erased objects is allowed because the object was taken out of the
                     // dictionary.
-                    ObjectId id_new_ucss = new ObjectId(new IntPtr(docModel.LayoutID));
-                    DBObject tab = id_new_ucss.GetObject(OpenMode.ForWrite, true);
+                    ObjectId layoutId = new ObjectId(new IntPtr(docModel.LayoutID));
+                    DBObject tab = layoutId.GetObject(OpenMode.ForWrite, true);
                     layoutDictionary.Add(docModel.Title, tab);
                     LayoutManager.Current.CurrentLayout = docModel.Title;
                     ed.WriteMessage("\n{0}打开", docModel.Title);
@@ -648,8 +648,8 @@ namespace BIMLib.Modules
                 }
                 tr.Commit();
             }
-            var tmodel = GetDocModel(docModel.ParentId);
-            RefreshShowState(tmodel);
+            var parentModel = GetDocModel(docModel.ParentId);
+            RefreshShowState(parentModel);
         }
         /// <summary>
         /// 刷新状态显示
@@ -685,11 +685,11 @@ namespace BIMLib.Modules
         public static void AddFloor()
         {
             var floorModel = new FloorModel() { Height = Project.DefaultHeight };
-            var finc = new WindowFloor(floorModel);
+            var winFloor = new WindowFloor(floorModel);
 
 
-            DialogHelper.ShowDialog(finc);
-            if (finc.Result == "cancel")
+            DialogHelper.ShowDialog(winFloor);
+            if (winFloor.Result == "cancel")
             {
             }
             else
@@ -717,9 +717,9 @@ namespace BIMLib.Modules
         {
             var floorModel = JsonHelper.DeserializeFloor(docModel.Property);
             floorModel.Title = docModel.Title;
-            var finc = new WindowFloor(floorModel);
-            DialogHelper.ShowDialog(finc);
-            if (finc.Result == "cancel")
+            var winFloor = new WindowFloor(floorModel);
+            DialogHelper.ShowDialog(winFloor);
+            if (winFloor.Result == "cancel")
             {
                 return;
             }

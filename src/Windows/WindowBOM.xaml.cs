@@ -19,11 +19,11 @@ namespace BIMLib.Windows
         /// The grid is bound to this collection, so clearing and refilling it updates the grid in
         /// place.
         /// </summary>
-        ObservableCollection<BOM> peopleList = new ObservableCollection<BOM>();
+        ObservableCollection<BOM> bomList = new ObservableCollection<BOM>();
         public WindowBOM()
         {
             InitializeComponent();
-            DataGridBOM.ItemsSource = peopleList;
+            DataGridBOM.ItemsSource = bomList;
         }
 
         private void ButtonClose_Click(object sender, RoutedEventArgs e)
@@ -42,7 +42,7 @@ namespace BIMLib.Windows
         /// </summary>
         private void Window_Activated(object sender, EventArgs e)
         {
-            peopleList.Clear();
+            bomList.Clear();
             var doc = Application.DocumentManager.MdiActiveDocument;
             var db = doc.Database;
 
@@ -69,20 +69,20 @@ namespace BIMLib.Windows
                         // name are not listed.
                         if (obj.GetRXClass().Name == "AecDbWall")
                         {
-                            var room = obj as Wall;
+                            var wall = obj as Wall;
                             // Convert.ToInt32 rounds half to even, so 2.5 shows as 2. Wall height
                             // comes from BaseHeight.
-                            peopleList.Add(new BOM() { ClassName = "WALL", ObjectId = obj.ObjectId, Type = "墙", Width = Convert.ToInt32(room.Width), Height = Convert.ToInt32(room.BaseHeight) });
+                            bomList.Add(new BOM() { ClassName = "WALL", ObjectId = obj.ObjectId, Type = "墙", Width = Convert.ToInt32(wall.Width), Height = Convert.ToInt32(wall.BaseHeight) });
                         }
                         if (obj.GetRXClass().Name == "AecDbDoor")
                         {
-                            var room = obj as Door;
-                            peopleList.Add(new BOM() { ClassName = "DOOR", ObjectId = obj.ObjectId, Type = "门", Width = Convert.ToInt32(room.Width), Height = Convert.ToInt32(room.Height) });
+                            var door = obj as Door;
+                            bomList.Add(new BOM() { ClassName = "DOOR", ObjectId = obj.ObjectId, Type = "门", Width = Convert.ToInt32(door.Width), Height = Convert.ToInt32(door.Height) });
                         }
                         if (obj.GetRXClass().Name == "AecDbWindow")
                         {
-                            var room = obj as Teigha.Aec.Arch.DatabaseServices.Window;
-                            peopleList.Add(new BOM() { ClassName = "WINDOW", ObjectId = obj.ObjectId, Type = "窗", Width = Convert.ToInt32(room.Width), Height = Convert.ToInt32(room.Height) });
+                            var window = obj as Teigha.Aec.Arch.DatabaseServices.Window;
+                            bomList.Add(new BOM() { ClassName = "WINDOW", ObjectId = obj.ObjectId, Type = "窗", Width = Convert.ToInt32(window.Width), Height = Convert.ToInt32(window.Height) });
                         }
                     }
                 }
@@ -100,12 +100,12 @@ namespace BIMLib.Windows
 
             BOM row = e.Row.Item as BOM;
             var columnName = e.Column.SortMemberPath;
-            ObjectId dataIndex = row.ObjectId;
+            ObjectId objectId = row.ObjectId;
 
             //修改CAD图形上属性
             using (Transaction trans = db.TransactionManager.StartTransaction())
             {
-                DBObject obj = trans.GetObject(dataIndex, OpenMode.ForWrite);
+                DBObject obj = trans.GetObject(objectId, OpenMode.ForWrite);
                 // The text is read from the editor before the binding commits, so the row object
                 // still holds the old value here.
                 var value = (e.EditingElement as TextBox).Text.ToString();
@@ -114,26 +114,26 @@ namespace BIMLib.Windows
                 if ((columnName == "Width" || columnName == "Height") && !double.TryParse(value, out _)) { e.Cancel = true; return; }
                 if (row.ClassName == "WINDOW")
                 {
-                    Teigha.Aec.Arch.DatabaseServices.Window WINDOW = obj as Teigha.Aec.Arch.DatabaseServices.Window;
+                    Teigha.Aec.Arch.DatabaseServices.Window window = obj as Teigha.Aec.Arch.DatabaseServices.Window;
                     if (columnName == "Width") 
                     {
-                        WINDOW.Width = Convert.ToDouble(value);
+                        window.Width = Convert.ToDouble(value);
                     }
                     else if (columnName == "Height") 
                     {
-                        WINDOW.Height = Convert.ToDouble(value);
+                        window.Height = Convert.ToDouble(value);
                     }
                 }
                 else if (row.ClassName == "DOOR")
                 {
-                    Door DOOR = obj as Door;
+                    Door door = obj as Door;
                     if (columnName == "Width")
                     {
-                        DOOR.Width = Convert.ToDouble(value);
+                        door.Width = Convert.ToDouble(value);
                     }
                     else if (columnName == "Height")
                     {
-                        DOOR.Height = Convert.ToDouble(value);
+                        door.Height = Convert.ToDouble(value);
                     }
                 }
                     // Commits for every edit, including ones that changed nothing.

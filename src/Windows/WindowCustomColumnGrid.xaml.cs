@@ -243,30 +243,30 @@ namespace BIMLib.Windows
         /// </summary>
         private void RefreshTotal()
         {
-            double xTotln = 0.0;
+            double xTotalUp = 0.0;
             foreach (Models.ColumnGrid columnGrid in this._columnGridDict["upColumnGrid"])
             {
-                xTotln += columnGrid.Name * columnGrid.Num;
+                xTotalUp += columnGrid.Name * columnGrid.Num;
             }
-            double xTotul = 0.0;
+            double xTotalDown = 0.0;
             foreach (Models.ColumnGrid columnGrid in this._columnGridDict["downColumnGrid"])
             {
-                xTotul += columnGrid.Name * columnGrid.Num;
+                xTotalDown += columnGrid.Name * columnGrid.Num;
             }
 
-            double yTotln = 0.0;
+            double yTotalLeft = 0.0;
             foreach (Models.ColumnGrid columnGrid in this._columnGridDict["leftColumnGrid"])
             {
-                yTotln += columnGrid.Name * columnGrid.Num;
+                yTotalLeft += columnGrid.Name * columnGrid.Num;
             }
 
-            double yTotul = 0.0;
+            double yTotalRight = 0.0;
             foreach (Models.ColumnGrid columnGrid in this._columnGridDict["rightColumnGrid"])
             {
-                yTotul += columnGrid.Name * columnGrid.Num;
+                yTotalRight += columnGrid.Name * columnGrid.Num;
             }
-            _totalModel.XTotal = xTotln >= xTotul ? xTotln : xTotul;
-            _totalModel.YTotal = yTotln >= yTotul ? yTotln : yTotul;
+            _totalModel.XTotal = xTotalUp >= xTotalDown ? xTotalUp : xTotalDown;
+            _totalModel.YTotal = yTotalLeft >= yTotalRight ? yTotalLeft : yTotalRight;
         }
         private void ButtonCanel_Click(object sender, RoutedEventArgs e)
         {

@@ -129,12 +129,12 @@ namespace BIMLib.Windows
                     Image = _slide.Export(200, 150)
                 });
 
-                var libObject1 = new LibraryModel();
-                libObject1.Id = Guid.NewGuid().ToString();
-                libObject1.Name = _slide._Name;
-                libObject1.Image = Library.ToByteArray(_slide.Export(120, 120));
+                var libObject = new LibraryModel();
+                libObject.Id = Guid.NewGuid().ToString();
+                libObject.Name = _slide._Name;
+                libObject.Image = Library.ToByteArray(_slide.Export(120, 120));
 
-                Library.SaveLibrary(libObject1);
+                Library.SaveLibrary(libObject);
 
                 Thread.Sleep(0);
             }
@@ -232,37 +232,37 @@ namespace BIMLib.Windows
           
             // The search runs under every root.
             var tvi0 = (TreeViewItem)(TreeViewClass.ItemContainerGenerator.ContainerFromItem(TreeViewClass.Items[0]));
-            var childItem = FindTreeViewItem(TreeViewClass, newClass.ParentID);
-            if (childItem != null)
+            var parentItem = FindTreeViewItem(TreeViewClass, newClass.ParentID);
+            if (parentItem != null)
             {
                 // The parent is expanded and laid out before the Add, so a container for the new
                 // child can be generated.
-                childItem.IsExpanded = true;
-                childItem.UpdateLayout();
+                parentItem.IsExpanded = true;
+                parentItem.UpdateLayout();
             }
 
             model.Children.Add(newClass);
-            var childItem1 = FindTreeViewItem(childItem, newClass.Id);
+            var newItem = FindTreeViewItem(parentItem, newClass.Id);
             // Without a container for the new class there is nothing to rename in place.
-            if (childItem1 == null) return;
+            if (newItem == null) return;
 
             var textBlock = SearchVisualTree<TextBlock>(tvi0);
 
-            var num = VisualTreeHelper.GetChildrenCount(childItem1);
+            var num = VisualTreeHelper.GetChildrenCount(newItem);
 
-            if (childItem1 != null)
+            if (newItem != null)
             {
                 // UpdateLayout applies the template, so the TextBlock and TextBox can be found
                 // below.
-                childItem1.UpdateLayout();
-                childItem1.Focus();
+                newItem.UpdateLayout();
+                newItem.Focus();
             }
             
             // The title TextBlock comes before the TextBox in the template, so the first match is
             // the title.
-            var textBlockTitle = SearchVisualTree<TextBlock>(childItem1);
+            var textBlockTitle = SearchVisualTree<TextBlock>(newItem);
             textBlockTitle.Visibility = Visibility.Collapsed;
-            var textBoxTitle = SearchVisualTree<TextBox>(childItem1);
+            var textBoxTitle = SearchVisualTree<TextBox>(newItem);
             textBoxTitle.Visibility = Visibility.Visible;
             textBoxTitle.Focus();
             textBoxTitle.SelectAll();          
