@@ -42,9 +42,7 @@ namespace BIMLib.Common
 
         public static string SerializeFloor(BIMLib.Models.FloorModel floor)
         {
-            string str = JsonConvert.SerializeObject(floor);
-
-            return str;
+            return JsonConvert.SerializeObject(floor);
         }
 
         public static string SerializeObject(object value)

@@ -149,8 +149,7 @@ namespace BIMLib.Controls
                 case "ProjectSetup":
                     // The ^C prefix cancels any running command, so _xmsz starts from a clean
                     // command prompt.
-                    string c = "^C";
-                    doc.SendStringToExecute($"{c}_xmsz", true, false, true);
+                    doc.SendStringToExecute("^C_xmsz", true, false, true);
                     break;
                 case "SetCurrent":
                     Document.SetCurrentLayout(dm);

@@ -264,7 +264,6 @@ namespace BIMLib.Modules
         public static void SetCurrentLayout(DocModel docModel)
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
-            var ed = doc.Editor;
             var name = docModel.Title;
             // The tree shows the model layout as "模型" while the CAD names it "Model", so the title
             // is mapped before comparing.
@@ -273,8 +272,7 @@ namespace BIMLib.Modules
             {
                 // "^C" cancels any command in progress so the queued "_tzgl s <name>" runs at the
                 // prompt instead of feeding into another command.
-                var preHead = "^C";
-                doc.SendStringToExecute(preHead+"_tzgl s " + name, true, false, true);
+                doc.SendStringToExecute("^C_tzgl s " + name, true, false, true);
             }
         }
         /// <summary>
@@ -337,8 +335,7 @@ namespace BIMLib.Modules
                     name = " T S ";
                     break;
             }
-            var preHead = "^C";
-            doc.SendStringToExecute(preHead+"_tzgl" + name, true, false, true);
+            doc.SendStringToExecute("^C_tzgl" + name, true, false, true);
         }
         /// <summary>
         /// 新建图纸
@@ -456,10 +453,9 @@ namespace BIMLib.Modules
         public static void DeleteDoc(DocModel model)
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
-            var preHead = "^C";
             // Deleting from the tree is queued as the "_tzgl D <title>" command, which prompts
             // again and ends in DeleteDoc().
-            doc.SendStringToExecute(preHead+"_tzgl D " + model.Title, true, false, true);
+            doc.SendStringToExecute("^C_tzgl D " + model.Title, true, false, true);
         }
         /// <summary>
         /// 删除布局
@@ -529,7 +525,6 @@ namespace BIMLib.Modules
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
             var db = doc.Database;
-            var ed = doc.Editor;
             // Rebuilds the ObjectId from the pointer value saved in AddDoc; it is only valid in
             // the same session.
             var layoutId = new ObjectId(new IntPtr(layoutModel.LayoutId));
@@ -583,10 +578,9 @@ namespace BIMLib.Modules
         public static void DocShowChanged(DocModel model)
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
-            var preHead = "^C";
             // Visibility is toggled by the queued "_xstz <title>" command, which ends in the
             // parameterless overload below.
-            doc.SendStringToExecute(preHead+"_xstz "+model.Title, true, false, true);
+            doc.SendStringToExecute("^C_xstz "+model.Title, true, false, true);
         }
         /// <summary>
         /// 图纸显示状态变更
@@ -676,8 +670,7 @@ namespace BIMLib.Modules
         public static void AddFloor(DocModel docModel)
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
-            var preHead = "^C";
-            doc.SendStringToExecute(preHead+"_tzgl t l", true, false, true);
+            doc.SendStringToExecute("^C_tzgl t l", true, false, true);
         }
         /// <summary>
         /// 增加楼层
@@ -813,7 +806,6 @@ namespace BIMLib.Modules
             Array.Sort(bigfontNames);
             var doc = Application.DocumentManager.MdiActiveDocument;
             var db = doc.Database;
-            var ed = doc.Editor;
             List<TextStyleTableRecord> textStyleTableRecords = new List<TextStyleTableRecord>();
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {

@@ -375,7 +375,7 @@ namespace BIMLib.Modules
                 winLibManager.Visibility = Visibility.Visible;
                 return;
             }
-            string fileName = new FileInfo(dwgFileName).Name; ;
+            string fileName = new FileInfo(dwgFileName).Name;
             SlideObject slideObject = new SlideObject(sldFileName);
             LibraryModel newLibraryModel = new LibraryModel()
             {                

@@ -108,7 +108,6 @@ namespace BIMLib.Modules
                 mobjPaletteSetWPF.Dispatcher.Invoke(() =>
                 {
                     mobjPaletteSetWPF.Visible = true;
-                    mobjPaletteSetWPF.Visible = true;
                 });
 
             }

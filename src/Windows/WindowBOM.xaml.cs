@@ -108,7 +108,7 @@ namespace BIMLib.Windows
                 DBObject obj = trans.GetObject(objectId, OpenMode.ForWrite);
                 // The text is read from the editor before the binding commits, so the row object
                 // still holds the old value here.
-                var value = (e.EditingElement as TextBox).Text.ToString();
+                var value = (e.EditingElement as TextBox).Text;
                 // Width or Height text that is not a number is refused, and the cell stays in
                 // edit; the drawing stays unchanged.
                 if ((columnName == "Width" || columnName == "Height") && !double.TryParse(value, out _)) { e.Cancel = true; return; }

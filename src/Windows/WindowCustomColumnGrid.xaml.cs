@@ -74,7 +74,7 @@ namespace BIMLib.Windows
             this._columnGridDict.Add("leftColumnGrid", new ObservableCollection<ColumnGrid>());
             this._columnGridDict.Add("rightColumnGrid", new ObservableCollection<ColumnGrid>());
             _totalModel.XTotal = 0;
-            _totalModel.YTotal = 0;;
+            _totalModel.YTotal = 0;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -120,7 +120,7 @@ namespace BIMLib.Windows
 
             Line line;
             double x, y;
-            ObservableCollection<Teigha.DatabaseServices.Entity> entities = new ObservableCollection<Teigha.DatabaseServices.Entity>(); ;
+            ObservableCollection<Teigha.DatabaseServices.Entity> entities = new ObservableCollection<Teigha.DatabaseServices.Entity>();
             //x辅轴
             if (xEnd > 0)
             {
