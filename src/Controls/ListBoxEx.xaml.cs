@@ -19,9 +19,9 @@ namespace BIMLib.Controls
             set { _BorderThickness = value; }
         }
 
-        public ListBoxEx(string Name,System.Collections.ObjectModel.ObservableCollection<ListBoxModel> CollectionModel)
+        public ListBoxEx(string name,System.Collections.ObjectModel.ObservableCollection<ListBoxModel> collectionModel)
         {
-            ICollectionView view = CollectionViewSource.GetDefaultView(CollectionModel);
+            ICollectionView view = CollectionViewSource.GetDefaultView(collectionModel);
             // Items are grouped by their GroupName property.
             view.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
             // With a single group, the header underline is dropped; it is set again for each
@@ -33,7 +33,7 @@ namespace BIMLib.Controls
                 BorderThickness = new Thickness(0, 0, 0, 0);
             }
             InitializeComponent();
-            this.listBox.Tag = Name;
+            this.listBox.Tag = name;
             this.listBox.ItemsSource= view;
             this.listBox.SelectionChanged += ListBox_SelectionChanged;
         }
